@@ -11,12 +11,12 @@ namespace CreateLearnerExample
     public class Program
     {
         /// <summary>
-        /// Beta and live hosts are both kept here; HOST holds the one the services are expected to
-        /// call, currently the beta address.
+        /// Beta and live hosts are both kept here; HOST holds the one the services call: the
+        /// WSAPI_HOST environment variable when it is set, else the beta address.
         /// </summary>
         private const string BETAHOST = "https://wsapibeta.portal.example";
         public const string LIVEHOST = "https://wsapi.portal.example";
-        public const string HOST = "https://wsapibeta.portal.example";
+        public static readonly string HOST = Environment.GetEnvironmentVariable("WSAPI_HOST") ?? BETAHOST;
         private const string APITOKEN = "00000000-0000-0000-0000-000000000000";
         private const int ORGANISATIONID = 0;
 

@@ -8,7 +8,7 @@ namespace CreateLearnerExample.Services.V1
 {
     public class AuthenticationService
     {
-        private const string baseApiUrl = "https://wsapibeta.example";
+        private static readonly string baseApiUrl = Program.HOST;
 
         private HttpClient _client;
 

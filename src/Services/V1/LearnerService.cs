@@ -14,7 +14,7 @@ namespace CreateLearnerExample.Services.V1
     /// </summary>
     public class LearnerService
     {
-        private const string baseApiUrl = "https://wsapibeta.example";
+        private static readonly string baseApiUrl = Program.HOST;
 
         HttpClient _client;
         public LearnerService(HttpClient client)

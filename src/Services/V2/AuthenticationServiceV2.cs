@@ -22,7 +22,7 @@ namespace CreateLearnerExample.Services.V2
     {
       _client.DefaultRequestHeaders.Add("X-CustomerToken", customerToken.ToString());
 
-      var response = _client.PostAsync("https://wsapibeta.example/api/v2/Authentication", null).Result;
+      var response = _client.PostAsync($"{Program.HOST}/api/v2/Authentication", null).Result;
       var result = response.Content.ReadAsStringAsync().Result;
       if (response.IsSuccessStatusCode == true)
         return result;

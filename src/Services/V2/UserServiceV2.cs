@@ -24,7 +24,7 @@ namespace CreateLearnerExample.Services.V2
       _client.DefaultRequestHeaders.Clear();
       _client.DefaultRequestHeaders.Add("x-TokenID", authToken);
       // The response is disposed once its body has been read and mapped back to a User.
-      using (var response = _client.PostAsync("https://wsapibeta.example/api/v2/User", new StringContent(JsonConvert.SerializeObject(user), Encoding.UTF8, "application/json")).Result)
+      using (var response = _client.PostAsync($"{Program.HOST}/api/v2/User", new StringContent(JsonConvert.SerializeObject(user), Encoding.UTF8, "application/json")).Result)
       {
         var responseMessage = await response.Content.ReadAsStringAsync();
         return JsonConvert.DeserializeObject<User>(responseMessage);
