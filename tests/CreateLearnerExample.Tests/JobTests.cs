@@ -106,6 +106,10 @@ namespace CreateLearnerExample.Tests
             Assert.True(user.ID > 0);
             Assert.Equal(("Dee", 8, AccountRoles.Assessor), (user.FirstName, user.OrganisationID, user.Role));
 
+            var refused = await Assert.ThrowsAsync<Exception>(
+                () => new UserServiceV2(_client).CreateUser(authToken, new User { FirstName = "Eve", OrganisationID = 8 }));
+            Assert.Equal("Unable to create a user - BadRequest", refused.Message);
+
             var error = Assert.Throws<Exception>(() => new AuthenticationServiceV2(_client).Authenticate(Guid.NewGuid()));
             Assert.Equal("Unable to authenticate - Unauthorized", error.Message);
         }

@@ -23,11 +23,14 @@ namespace CreateLearnerExample.Services.V2
       // earlier.
       _client.DefaultRequestHeaders.Clear();
       _client.DefaultRequestHeaders.Add("x-TokenID", authToken);
-      // The response is disposed once its body has been read and mapped back to a User.
+      // The response is disposed once its body has been read and, on success, mapped back to a User.
       using (var response = _client.PostAsync($"{Program.HOST}/api/v2/User", new StringContent(JsonConvert.SerializeObject(user), Encoding.UTF8, "application/json")).Result)
       {
         var responseMessage = await response.Content.ReadAsStringAsync();
-        return JsonConvert.DeserializeObject<User>(responseMessage);
+        if (response.IsSuccessStatusCode == true)
+          return JsonConvert.DeserializeObject<User>(responseMessage);
+
+        throw new Exception($"Unable to create a user - {response.StatusCode}");
       }
     }
   }
