@@ -90,7 +90,7 @@ namespace CreateLearnerExample.Services.V1
             {
                 // The success body is the new learner's id as plain text. If it is not an integer,
                 // 0 is returned.
-                int.TryParse(await response.Content.ReadAsStringAsync(), out int newUserId);
+                int.TryParse(responseMessage, out int newUserId);
                 return newUserId;
             }
 
