@@ -81,7 +81,7 @@ namespace CreateLearnerExample
             string authToken = authServiceV2.Authenticate(customerToken);
 
             var userServiceV2 = new UserServiceV2(client);
-            var newUser = await userServiceV2.CreateUser(authToken, new User
+            await userServiceV2.CreateUser(authToken, new User
             {
                 OrganisationID = ORGANISATIONID,
                 PlacementID = 1,
